@@ -96,7 +96,7 @@ public class BiomePoint : MonoBehaviour
             }
             // The base point weighs nothing until 6000 units from the nearest other point and
             // reaches full weight at 6100; the 0.001 keeps the weight above zero.
-            float output = Mathf.Clamp(minDist - 6000, 0, 100)/100 + 0.001f;
+            float output = Mathf.Clamp(minDist - 6000, 0, 100) + 0.001f;
             if (float.IsNaN(output)) { Debug.LogWarning("NaN GetMix 1"); }
             return output;
         }

@@ -22,9 +22,11 @@ public class CreditScript : MonoBehaviour
     }
     public void WakeUp()
     {
+        CreditsProbably.SetActive(true);
     }
 
     public void Dormir()
     {
+        CreditsProbably.SetActive(false);
     }
 }

@@ -114,9 +114,9 @@ public class Enmity : MonoBehaviour
         if (walking)
         {
 
-            // Force always pushes straight at the player, not along the path node; y is zeroed so
-            // it stays on the ground.
-            Vector3 targetForce = (PlayerController.main.transform.position - transform.position).normalized * moveSpeed;
+            // Force pushes toward the path node, or the player; y is zeroed so it stays on the
+            // ground.
+            Vector3 targetForce = (targetPos - transform.position).normalized * moveSpeed;
 
             targetForce.y = 0;
             body.AddForce(targetForce, ForceMode.VelocityChange);

@@ -39,7 +39,7 @@ public class MeleWeapon : MonoBehaviour
                 animator.SetFloat("m1Speed", 1);
                 // Scales playback so one stab lasts m1Cooldown seconds; a 0.5 s clip with a 1 s
                 // cooldown gives speed 0.5.
-                animator.SetFloat("m1Speed", 1 / animator.GetCurrentAnimatorClipInfo(0)[0].clip.length / m1Cooldown);
+                animator.SetFloat("m1Speed", animator.GetCurrentAnimatorClipInfo(0)[0].clip.length / m1Cooldown);
                 m1 = true;
             }
         }

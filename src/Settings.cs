@@ -75,6 +75,7 @@ public class Settings : MonoBehaviour
     public void fixbrightness()
     { 
         Debug.Log("Hey who turned the lights off");
+        RenderSettings.ambientIntensity = brightness.value;
     }
 
 
@@ -82,5 +83,6 @@ public class Settings : MonoBehaviour
 
     public void fixaudio()
     {
+        AudioListener.volume = sound.value;
     }
 }
