@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's physics: not the engine. A rigidbody's velocity moves it each
-// fixed step, with no gravity, drag or collisions; queries test capsule colliders as spheres.
+// fixed step, with unit mass and no gravity, drag or collisions; queries test capsule colliders as
+// spheres.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,11 +15,10 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1;
         public bool isKinematic;
         public RigidbodyConstraints constraints;
 
-        public void AddForce(Vector3 force, ForceMode mode) => velocity += mode == ForceMode.Impulse ? force / mass : force;
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
     }
 
     public class Collider : Component

@@ -158,7 +158,6 @@ namespace UnityEngine
 
         public int GetInteger(string name) => parameters.TryGetValue(name, out object v) ? (int)v : 0;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) ? (float)v : 0;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
         public void SetInteger(string name, int value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public void SetBool(string name, bool value) => parameters[name] = value;
