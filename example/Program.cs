@@ -24,21 +24,20 @@ while ((line = Console.ReadLine()) != null)
     GameObject target = GameObject.Find(words[1]);
     switch (words[0])
     {
-        case "frames":
-            Engine.RunFrames(int.Parse(words[1]));
+        case "frames" when int.TryParse(words[1], out int count):
+            Engine.RunFrames(count);
             Console.WriteLine(Scenes.Screen());
             break;
-        case "hold":
-            Input.Hold(Enum.Parse<KeyCode>(words[1]));
+        case "hold" when Enum.TryParse(words[1], out KeyCode key):
+            Input.Hold(key);
             break;
-        case "release":
-            Input.Release(Enum.Parse<KeyCode>(words[1]));
+        case "release" when Enum.TryParse(words[1], out KeyCode key):
+            Input.Release(key);
             break;
         case "send" when target != null && words.Length > 2:
             target.SendMessage(words[2]);
             break;
-        case "set" when target != null && words.Length > 2:
-            float value = float.Parse(words[2], CultureInfo.InvariantCulture);
+        case "set" when target != null && words.Length > 2 && float.TryParse(words[2], CultureInfo.InvariantCulture, out float value):
             if (target.GetComponent<Slider>() is Slider slider) { slider.value = value; }
             if (target.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown) { dropdown.value = (int)value; }
             break;
