@@ -130,8 +130,7 @@ namespace UnityEngine
 
         internal static void Unload()
         {
-            GameObject.live.ForEach(g => g.components.ForEach(c => c.destroyed = g.destroyed = true));
-            GameObject.live.Clear();
+            GameObject.live.Where(g => g.transform.parent == null).ToList().ForEach(Remove);
             coroutines.Clear();
             destroyQueue.Clear();
         }
