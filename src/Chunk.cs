@@ -273,6 +273,8 @@ public class Chunk : MonoBehaviour
             mixes.Add(temp / totalMix);
         }
 
+        // The raw mixes go in front and are summed afresh, so the total counts each mix once.
+        totalMix = 0;
         for (int i = 0; i < points.Count; ++i)
         {
             mixes.Insert(i, points[i].GetMix(pos));

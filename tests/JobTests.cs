@@ -158,6 +158,8 @@ public class JobTests
             Assert.NotNull(chunk.GetComponent<MeshCollider>().sharedMesh);
             Assert.NotEqual(TerrainGenerator.baseMaterial.color, chunk.GetComponent<MeshRenderer>().material.color);
         }
+        // The world-position sample gives the same mix-weighted height as the list of points.
+        Assert.Equal(Chunk.GetPoint(TerrainGenerator.biomePoints, new Vector2(30, 50)), Chunk.GetPoint(new Vector3(30, 0, 50)), 4);
         PlayerController.main.position += new Vector3(500, 0, 0);
         Engine.RunFrames(1);
         Chunk far = TerrainGenerator.getChunkFromPos(new Vector2Int(0, 0));
