@@ -320,6 +320,7 @@ public class GridPoint
         {
             gCost = newAF;
             prev = other;
+            fCost = gCost + hCost;
         }
     }
 }

@@ -71,6 +71,12 @@ public class RuleTests
         Assert.Equal((24f, 0f), (path.Last().x, path.Last().z));
         Assert.DoesNotContain(path, p => p.x == 12 && Mathf.Abs(p.z) <= 12);
         Assert.Empty(enemy.Pathfind(Vector3.zero, new Vector3(10000, 0, 0)));
+        // A cheaper route to an open cell lowers its fCost too, so the open list ranks it right.
+        Vector2Int end = new Vector2Int(5, 0);
+        GridPoint near = new GridPoint(new Vector2Int(0, 0), end), far = new GridPoint(new Vector2Int(2, 0), end) { gCost = 50 };
+        GridPoint cell = new GridPoint(new Vector2Int(1, 0), end, far);
+        cell.UpdateGCost(near);
+        Assert.Equal((near, cell.gCost + cell.hCost), (cell.prev, cell.fCost));
     }
 
     [Fact]
