@@ -65,7 +65,7 @@ public class Chunk : MonoBehaviour
         this.pos = pos;
         meshRenderer = transform.AddComponent<MeshRenderer>();
         meshRenderer.material = TerrainGenerator.baseMaterial;
-        meshRenderer.enabled = enabled;
+        meshRenderer.enabled = loaded;
         WaitForFixedUpdate wait = new WaitForFixedUpdate();
         int waitCount = 0;
         seed = TerrainGenerator.seed;

@@ -89,7 +89,7 @@ public class Enmity : MonoBehaviour
             // A node is dropped once within 1 unit or when the player is nearer than the node.
             if (distToNode <= 1 || distToPlayer < distToNode)
             {
-                elapsedTime = Time.time;
+                lastUpdate = Time.time;
                 currentPath.RemoveAt(0);
             }
         }

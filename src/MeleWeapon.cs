@@ -96,6 +96,7 @@ public class MeleWeapon : MonoBehaviour
                     
                 }
             }
+            prevPoint = tempPoint;
         }
     }
 }

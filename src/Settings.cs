@@ -59,6 +59,7 @@ public class Settings : MonoBehaviour
         // closes.
         Time.timeScale = 0;
         SettingMenu.SetActive (true);
+        SceneStuff.interactable = false;
     }
     public void CloseSettings()
     {
