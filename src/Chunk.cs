@@ -27,26 +27,26 @@ public class Chunk : MonoBehaviour
     /// </summary>
     public void GenerateNavGrid()
     {
-        int dens = PreloadSettings.navDensity;
+        int navDensity = PreloadSettings.navDensity;
         int chunkSize = TerrainGenerator.chunkSize;
         float gridDensity = TerrainGenerator.gridDensity;
-        navGrid = new Vector3[PreloadSettings.navDensity, PreloadSettings.navDensity];
+        navGrid = new Vector3[navDensity, navDensity];
         // Chunk origin in world units. For pos (1,2), chunkSize 16 and gridDensity 2, this gives
         // (32, 0, 64).
         Vector3 worldPos = new Vector3(pos.x, 0, pos.y) * chunkSize * gridDensity;
-        navWeight = new float[PreloadSettings.navDensity, PreloadSettings.navDensity];
-        for (int x = 0; x < PreloadSettings.navDensity; x++)
+        navWeight = new float[navDensity, navDensity];
+        for (int x = 0; x < navDensity; x++)
         {
-            for (int z = 0; z < PreloadSettings.navDensity; z++)
+            for (int z = 0; z < navDensity; z++)
             {
                 navWeight[x,z] = 0;
             }
         }
-        for (int x = 0; x < dens; x++)
+        for (int x = 0; x < navDensity; x++)
         {
-            for (int z = 0; z < dens; z++)
+            for (int z = 0; z < navDensity; z++)
             {
-                Vector3 navPos = new Vector3(x, 0, z) * gridDensity * chunkSize / PreloadSettings.navDensity  + worldPos;
+                Vector3 navPos = new Vector3(x, 0, z) * gridDensity * chunkSize / navDensity + worldPos;
                 navPos.y = GetPoint(navPos);
                 navGrid[x,z] = navPos;
             }
@@ -76,7 +76,7 @@ public class Chunk : MonoBehaviour
         Vector3 worldPos = new Vector3(pos.x, 0, pos.y) * chunkSize * gridDensity;
         objects = new List<GameObject>();
         Mesh mesh = new Mesh();
-        Vector3[] verticies = new Vector3[(chunkSize + 1) * (chunkSize + 1)];
+        Vector3[] vertices = new Vector3[(chunkSize + 1) * (chunkSize + 1)];
         Vector2[] uvCoords = new Vector2[(chunkSize + 1) * (chunkSize + 1)];
         int[] triangles = new int[chunkSize * chunkSize * 6];
         List<BiomePoint> points = new List<BiomePoint>(); // Pool of biome points
@@ -91,10 +91,10 @@ public class Chunk : MonoBehaviour
                 Vector2 loc = new Vector2(x, z) * gridDensity;
                 // Vertices are stored x-major at index x*(chunkSize+1)+z. The triangle indices
                 // below rely on this same layout.
-                verticies[x * (chunkSize + 1) + z] = new Vector3(loc.x, GetPoint(new Vector3(loc.x, 0, loc.y) + worldPos), loc.y);
+                vertices[x * (chunkSize + 1) + z] = new Vector3(loc.x, GetPoint(new Vector3(loc.x, 0, loc.y) + worldPos), loc.y);
                 // UVs run from 0 to gridDensity across the chunk, so the texture repeats
                 // gridDensity times per side.
-                uvCoords[x * (chunkSize + 1) + z] = new Vector2((float)(x * gridDensity) / chunkSize, (float)(z * gridDensity) / chunkSize);
+                uvCoords[x * (chunkSize + 1) + z] = new Vector2(x * gridDensity / chunkSize, z * gridDensity / chunkSize);
                 if (++waitCount % 100 == 0)
                 {
                     yield return wait;
@@ -121,7 +121,7 @@ public class Chunk : MonoBehaviour
         }
         // Vertices must be assigned before triangles, because Unity rejects triangle indices
         // beyond the current vertex count.
-        mesh.vertices = verticies;
+        mesh.vertices = vertices;
         mesh.triangles = triangles;
         mesh.uv = uvCoords;
         mesh.RecalculateNormals();
@@ -143,8 +143,7 @@ public class Chunk : MonoBehaviour
         total = total == 0 ? 1 : total;
         for (int i = 0; i < points.Count; ++i)
         {
-            float temp = points[i].GetMix(new Vector2(worldPos.x, worldPos.z));
-            chanceList.Add(temp / total);
+            chanceList.Add(points[i].GetMix(new Vector2(worldPos.x, worldPos.z)) / total);
         }
         float rng = UnityEngine.Random.Range(0f, 1f);
         
@@ -163,39 +162,39 @@ public class Chunk : MonoBehaviour
         
         //Now finds the 2 most probable
         float max = 0;
-        int firstBorn = 0;
+        int maxIndex = 0;
         float second = 0;
-        int secondou = 0;
-        // When every chance is 0, firstBorn stays 0 and max stays 0, and the max check below skips
+        int secondIndex = 0;
+        // When every chance is 0, maxIndex stays 0 and max stays 0, and the max check below skips
         // it.
         for (int i = 0; i < chanceList.Count; ++i)
         {
             if (chanceList[i] > max)
             {
                 max = chanceList[i];
-                firstBorn = i;
+                maxIndex = i;
             }
         }
-        // Strict > keeps the earliest index on ties and never picks firstBorn twice.
+        // Strict > keeps the earliest index on ties and never picks maxIndex twice.
         for (int i = 0; i < chanceList.Count; ++i)
         {
-            if (chanceList[i] > second && i != firstBorn)
+            if (chanceList[i] > second && i != maxIndex)
             {
                second = chanceList[i];
-               secondou = i;
+               secondIndex = i;
             }
         }
         //Base texture
         if (max > 0)
         {
-            meshRenderer.material = points[firstBorn].material;
+            meshRenderer.material = points[maxIndex].material;
         }
         if (second > 0)
         {
             // Reading meshRenderer.material gives this renderer its own copy, so the biome
             // materials are not altered. Blend weight example: max 0.6 and second 0.2 give 0.25,
             // keeping the result closer to the first material.
-            meshRenderer.material.Lerp(points[firstBorn].material, points[secondou].material, second / (max + second));
+            meshRenderer.material.Lerp(points[maxIndex].material, points[secondIndex].material, second / (max + second));
         }
     }
 
@@ -226,7 +225,7 @@ public class Chunk : MonoBehaviour
     /// </summary>
     public static float GetPoint(List<BiomePoint> points, Vector2 pos)
     {
-        float termin = 0;
+        float height = 0;
         float totalMix = 0;
         List<float> mixes = new List<float>();
         for (int i = 0; i < points.Count; ++i)
@@ -240,12 +239,12 @@ public class Chunk : MonoBehaviour
         {
             if (mixes[i] != 0)
             {
-                termin += points[i].TerrainPoint(pos) * (mixes[i] / totalMix);
+                height += points[i].TerrainPoint(pos) * (mixes[i] / totalMix);
             }
             
         }
 
-        return termin;
+        return height;
     }
 
     /// <summary>
@@ -254,7 +253,7 @@ public class Chunk : MonoBehaviour
     /// </summary>
     public static float GetPoint(Vector3 worldPos)
     {
-        float termin = 0;
+        float height = 0;
         float totalMix = 0;
         Vector2 pos = new Vector2(worldPos.x, worldPos.z);
         List<BiomePoint> points = new List<BiomePoint>();
@@ -269,8 +268,7 @@ public class Chunk : MonoBehaviour
         }
         for (int i = 0; i < points.Count; ++i)
         {
-            float temp = points[i].GetMix(pos);
-            mixes.Add(temp / totalMix);
+            mixes.Add(points[i].GetMix(pos) / totalMix);
         }
 
         // The raw mixes go in front and are summed afresh, so the total counts each mix once.
@@ -284,9 +282,9 @@ public class Chunk : MonoBehaviour
 
         for (int i = 0; i < points.Count; ++i)
         {
-            termin += points[i].TerrainPoint(pos) * (mixes[i] / totalMix);
+            height += points[i].TerrainPoint(pos) * (mixes[i] / totalMix);
         }
 
-        return termin;
+        return height;
     }
 }
