@@ -46,10 +46,7 @@ public class Enmity : MonoBehaviour
             
             if (transform.localScale.Equals(Vector3.zero))
             {
-                if (health <= 0)
-                {
-                    Destroy(gameObject);
-                }
+                Destroy(gameObject);
             }
             return;
         }
@@ -59,13 +56,13 @@ public class Enmity : MonoBehaviour
 
         float elapsedTime = Time.time - lastUpdate;
 
-        float distToPlayer = Vector3.Distance(transform.position, PlayerController.main.transform.position);
+        float distToPlayer = Vector3.Distance(transform.position, PlayerController.main.position);
         // Replans at most once a second, and only after the player has moved 10 units or more from
         // the last seen spot.
-        if(elapsedTime > 1 && distToPlayer <= sightRange && Vector3.Distance(lastSeen, PlayerController.main.transform.position) >= 10)
+        if(elapsedTime > 1 && distToPlayer <= sightRange && Vector3.Distance(lastSeen, PlayerController.main.position) >= 10)
         {
             agroed = true;
-            lastSeen = PlayerController.main.transform.position;
+            lastSeen = PlayerController.main.position;
             lastUpdate = Time.time;
             currentPath = Pathfind(transform.position, PlayerController.main.position);
 
@@ -100,7 +97,7 @@ public class Enmity : MonoBehaviour
             walking = true;
         } else if (distToPlayer > 1)
         {
-            targetPos = PlayerController.main.transform.position;
+            targetPos = PlayerController.main.position;
             walking = true;
         }
 
@@ -199,10 +196,10 @@ public class Enmity : MonoBehaviour
 
                     if (grids.ContainsKey(validPos))
                     {
-                        GridPoint mb = (grids[validPos]);
+                        GridPoint neighbour = grids[validPos];
                         // A closed cell is never rewired; an open one takes this route if it costs
                         // less.
-                        if (!closed.Contains(mb)) { mb.UpdateGCost(current); }
+                        if (!closed.Contains(neighbour)) { neighbour.UpdateGCost(current); }
                     } else
                     {
                         GridPoint validGrid = new GridPoint(validPos, end, current);
@@ -255,7 +252,7 @@ public class Enmity : MonoBehaviour
 
     public void Attack()
     {
-        if (Vector3.Distance(transform.position, PlayerController.main.transform.position) < 2.5f)
+        if (Vector3.Distance(transform.position, PlayerController.main.position) < 2.5f)
         {
             PlayerController.instance.Damage(damage);
             PlayerController.main.GetComponent<Rigidbody>().AddForce((PlayerController.main.position - transform.position).normalized * knockback, ForceMode.Impulse);
@@ -315,10 +312,10 @@ public class GridPoint
     public void UpdateGCost(GridPoint other)
     {
         // Step cost is world distance times the target cell's weight.
-        float newAF = other.gCost + Vector3.Distance(worldPos, other.worldPos) * chunk.navWeight[chunkPos.x, chunkPos.y];
-        if (newAF < gCost || gCost == -1)
+        float newGCost = other.gCost + Vector3.Distance(worldPos, other.worldPos) * chunk.navWeight[chunkPos.x, chunkPos.y];
+        if (newGCost < gCost || gCost == -1)
         {
-            gCost = newAF;
+            gCost = newGCost;
             prev = other;
             fCost = gCost + hCost;
         }
