@@ -76,10 +76,10 @@ public class MeleWeapon : MonoBehaviour
 
         if (m1)
         {
-            Vector3 tempPoint = transform.TransformPoint(hitboxPoint);
+            Vector3 point = transform.TransformPoint(hitboxPoint);
 
             // Sweeps a sphere from last step's hitbox point to this one so fast swings still hit.
-            RaycastHit[] hits = Physics.SphereCastAll(prevPoint, m1HitboxSize, tempPoint - prevPoint, Vector3.Distance(prevPoint, tempPoint));
+            RaycastHit[] hits = Physics.SphereCastAll(prevPoint, m1HitboxSize, point - prevPoint, Vector3.Distance(prevPoint, point));
             if (hits.Length != 0)
             {
                 foreach(RaycastHit hit in hits)
@@ -91,12 +91,12 @@ public class MeleWeapon : MonoBehaviour
                     {
                         m1Blacklist.Add(enmity);
                         PlayerController.instance.heal(enmity.Damage(m1Damage));
-                        enmity.GetComponent<Rigidbody>().AddForce((enmity.transform.position - (PlayerController.main.transform.position + Vector3.down)).normalized * knockback, ForceMode.Impulse);
+                        enmity.GetComponent<Rigidbody>().AddForce((enmity.transform.position - (PlayerController.main.position + Vector3.down)).normalized * knockback, ForceMode.Impulse);
                     }
                     
                 }
             }
-            prevPoint = tempPoint;
+            prevPoint = point;
         }
     }
 }
