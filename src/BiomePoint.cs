@@ -143,21 +143,21 @@ public class BiomePoint : MonoBehaviour
                 // Waits a physics step every fifth object to spread instancing over frames.
                 if (j % 5 == 0) { yield return wait; }
                 GameObject objectPref = Instantiate(pref, chunk.transform);
-                func(objectPref.transform);
+                PlaceObject(objectPref.transform);
                 j++;
 
-                void func(Transform t)
+                void PlaceObject(Transform t)
                 {
                     t.position = new Vector3(UnityEngine.Random.Range(pos.x * chunkSize * gridDensity, (pos.x + 1) * chunkSize * gridDensity), 0, UnityEngine.Random.Range(pos.y * chunkSize * gridDensity, (pos.y + 1) * chunkSize * gridDensity));
                     // Sets the object a quarter unit into the ground under its random spot in the
                     // chunk.
-                    t.transform.position = new Vector3(t.transform.position.x, Chunk.GetPoint(t.transform.position) - 0.25f, t.transform.position.z);
-                    t.transform.rotation = Quaternion.Euler(UnityEngine.Random.Range(-10f, 10f), UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-10f, 10f));
+                    t.position = new Vector3(t.position.x, Chunk.GetPoint(t.position) - 0.25f, t.position.z);
+                    t.rotation = Quaternion.Euler(UnityEngine.Random.Range(-10f, 10f), UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-10f, 10f));
                     
                     t.AddComponent<UnloadFarObject>();
                     // Maps the world position to a nav cell: the offset inside the chunk divided
                     // by chunk width, times navDensity.
-                    Vector2Int NavDensityPos = Vector2Int.FloorToInt(navDensity * (new Vector2(t.transform.position.x, t.transform.position.z) - pos * chunkSize * gridDensity) / (chunkSize * gridDensity));
+                    Vector2Int navPos = Vector2Int.FloorToInt(navDensity * (new Vector2(t.position.x, t.position.z) - pos * chunkSize * gridDensity) / (chunkSize * gridDensity));
 
                     if(!chunk.navLoaded)
                     {
@@ -165,7 +165,7 @@ public class BiomePoint : MonoBehaviour
                     }
                     // Each placed object raises the cell's path cost by 4, steering paths around
                     // clutter.
-                    chunk.navWeight[NavDensityPos.x, NavDensityPos.y] += 4;
+                    chunk.navWeight[navPos.x, navPos.y] += 4;
                 }
             }
         }
