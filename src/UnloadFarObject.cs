@@ -7,17 +7,17 @@ using UnityEngine;
 public class UnloadFarObject : MonoBehaviour
 {
     //Should be put on inactive chunk things
-    Transform p;
-    MeshRenderer[] m;
-    Enmity e;
+    Transform player;
+    MeshRenderer[] renderers;
+    Enmity enmity;
     float lastUpdate;
     public bool isEnemy;
 
     void Start()
     {
-        p = PlayerController.main;
-        m = GetComponentsInChildren<MeshRenderer>();
-        e = GetComponent<Enmity>();
+        player = PlayerController.main;
+        renderers = GetComponentsInChildren<MeshRenderer>();
+        enmity = GetComponent<Enmity>();
         lastUpdate = Time.time;
     }
 
@@ -25,9 +25,9 @@ public class UnloadFarObject : MonoBehaviour
     void Update()
     {
         // Does nothing until a player transform exists.
-        if (p == null)
+        if (player == null)
         {
-            p = PlayerController.main;
+            player = PlayerController.main;
             return;
         }
 
@@ -42,18 +42,18 @@ public class UnloadFarObject : MonoBehaviour
         if (isEnemy)
         {
             // For enemies, only activity changes; renderers are left as they are.
-            e.isActive = Vector3.Distance(p.position, transform.position) <= 200;
+            enmity.isActive = Vector3.Distance(player.position, transform.position) <= 200;
             return;
         }
 
-        foreach (MeshRenderer mr in m)
+        foreach (MeshRenderer mr in renderers)
         {
             if (UnityObjectUtility.IsDestroyed(mr))
             {
                 continue;
                 //Skips renderers that have been destroyed
             }
-            mr.enabled = (Vector3.Distance(p.position, transform.position) <= 200); // chunk unloading has to do stuff too
+            mr.enabled = (Vector3.Distance(player.position, transform.position) <= 200); // chunk unloading has to do stuff too
         }
     }
 }
