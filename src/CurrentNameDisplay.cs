@@ -20,7 +20,7 @@ public class CurrentNameDisplay : MonoBehaviour
         // random characters.
         if((Player.velocity - LastSpeed).magnitude >= 20 || CurrentName.Length >= 50)
         {
-            int randomTime = UnityEngine.Random.Range(1, 5); for (int i = 0; i <= randomTime; i++) { int RandomIndex = UnityEngine.Random.Range(1, CurrentName.Length - 2); CurrentName = CurrentName.Substring(0, RandomIndex) + Characters[UnityEngine.Random.Range(0, Characters.Length - 1)] + CurrentName.Substring(RandomIndex); }
+            int randomCount = UnityEngine.Random.Range(1, 5); for (int i = 0; i <= randomCount; i++) { int RandomIndex = UnityEngine.Random.Range(1, CurrentName.Length - 2); CurrentName = CurrentName.Substring(0, RandomIndex) + Characters[UnityEngine.Random.Range(0, Characters.Length - 1)] + CurrentName.Substring(RandomIndex); }
             NameText.text = CurrentName;
         }
         // Past 10000 characters the name resets and the font shrinks by ten percent.
