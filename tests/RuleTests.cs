@@ -63,7 +63,7 @@ public class RuleTests
         {
             Chunk chunk = TerrainGenerator.getChunkFromPos(new Vector2Int(3, y));
             if (!chunk.navLoaded) { chunk.GenerateNavGrid(); }
-            chunk.navWeight[3, (y + 8) % 8] = 1000;
+            chunk.navWeight[3, (y + PreloadSettings.navDensity) % PreloadSettings.navDensity] = 1000;
         }
         Enmity enemy = GameObject.Find("Enemy").GetComponent<Enmity>();
         List<Vector3> path = enemy.Pathfind(Vector3.zero, new Vector3(24, 0, 0));
